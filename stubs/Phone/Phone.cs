@@ -63,14 +63,20 @@ public static class Phone
 
     private static void Act(string[] action)
     {
-        var element = ((FrameworkElement)PhoneApplicationFrame.First.Content).FindName(action[1]);
+        var element = action.Length > 1 ? ((FrameworkElement)PhoneApplicationFrame.First.Content).FindName(action[1]) : null;
         var text = action.Length > 2 ? action[2] : "";
-        if (action[0] == "type")
+        if (element == null)
+            Console.WriteLine("nothing on the screen is named " + action.ElementAtOrDefault(1));
+        else if (action[0] == "type")
             ((TextBox)element).Text = text;
         else if (action[0] == "pick")
         {
             var picker = (ListPicker)element;
-            picker.SelectedIndex = picker.ItemsSource.Cast<object>().Select(item => Show(picker.ItemTemplate.LoadContent(item))).ToList().FindIndex(shown => shown.Contains(text));
+            var index = picker.ItemsSource.Cast<object>().Select(item => Show(picker.ItemTemplate.LoadContent(item))).ToList().FindIndex(shown => shown.Contains(text));
+            if (index < 0)
+                Console.WriteLine("no item shows " + text);
+            else
+                picker.SelectedIndex = index;
         }
         else if (action[0] == "tap")
             ((Button)element).Tap();
