@@ -119,15 +119,15 @@ namespace 汇率查询
         }
         private void ChangeTiles()
         {
-            ShellTile title=ShellTile.ActiveTiles.First();
-            StandardTileData ss =
+            ShellTile tile=ShellTile.ActiveTiles.First();
+            StandardTileData tileData =
             new StandardTileData
             {
                 BackgroundImage = new Uri("Background.png", UriKind.Relative),
                 BackTitle = "Money...",
                 BackBackgroundImage = new Uri("Background2.png",UriKind.Relative)
             };
-            title.Update(ss);
+            tile.Update(tileData);
         }
 
         private void BindListPicker()
