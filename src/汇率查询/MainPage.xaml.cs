@@ -213,16 +213,12 @@ namespace 汇率查询
 
         private void listPicker1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int i = this.listPicker1.SelectedIndex;
-            Currency temp = currencyList.ElementAt<Currency>(i);
-            upCurrency = GetCurrencyCode(temp.oneCurrency);
+            upCurrency = GetCurrencyCode(currencyList.ElementAt(this.listPicker1.SelectedIndex).oneCurrency);
         }
 
         private void listPicker2_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int i = this.listPicker2.SelectedIndex;
-            Currency temp = currencyList.ElementAt<Currency>(i);
-            downCurrency = GetCurrencyCode(temp.oneCurrency);
+            downCurrency = GetCurrencyCode(currencyList.ElementAt(this.listPicker2.SelectedIndex).oneCurrency);
         }
 
         protected override void OnNavigatedFrom(NavigationEventArgs e)
