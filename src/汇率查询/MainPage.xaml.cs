@@ -252,33 +252,33 @@ namespace 汇率查询
 
         private void LoadDataFromIsoStorage()
         {
-            //2.判断字符是否存在IsolatedStorageSetting集合里
+            //判断字符是否存在IsolatedStorageSettings集合里
             if (System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Contains("moneyOne"))
             {
-                //3.得到字符值
+                //得到字符值
                 string text = System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings["moneyOne"] as string;
-                //4.显示
+                //显示
                 this.textBox1.Text = text;
             }
             if (System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Contains("moneyTwo"))
             {
-                //3.得到字符值
+                //得到字符值
                 string text = System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings["moneyTwo"] as string;
-                //4.显示
+                //显示
                 this.textBox2.Text = text;
             }
             if (System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Contains("currencyOne"))
             {
-                //3.得到字符值
+                //得到字符值
                 string index = System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings["currencyOne"] as string;
-                //4.显示
+                //显示
                 this.listPicker1.SelectedIndex=int.Parse(index);
             }
             if (System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Contains("currencyTwo"))
             {
-                //3.得到字符值
+                //得到字符值
                 string index = System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings["currencyTwo"] as string;
-                //4.显示
+                //显示
                 this.listPicker2.SelectedIndex = int.Parse(index);
             }
         }
